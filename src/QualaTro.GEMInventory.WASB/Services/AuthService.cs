@@ -1,0 +1,43 @@
+using QualaTro.GEMInventory.Model;
+using Microsoft.Extensions.Configuration;
+
+namespace QualaTro.GEMInventory.WASB.Services
+{
+    public class AuthService : IAuthService
+    {
+        public HttpClient _httpClient { get; }
+
+        public AuthService(HttpClient httpClient, IConfiguration Configuration)
+        {
+            httpClient.BaseAddress = new Uri(Configuration["APIBaseURL"]);
+            httpClient.DefaultRequestHeaders.Add("User-Agent", "BlazorServer");
+            _httpClient = httpClient;
+        }
+
+        public async Task<AuthResponce?> ValidateUser(AuthRequest request)
+        {
+            try
+            {
+                var response = await _httpClient.PostAsJsonAsync<AuthRequest>("auth/validateUser", request);
+                var signalRData = Newtonsoft.Json.JsonConvert.DeserializeObject<AuthResponce>(await response.Content.ReadAsStringAsync());
+                if (signalRData is not null) return await Task.FromResult(signalRData);
+                else return null;
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+        public async Task<bool> ValidateToken(string username, string token)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<bool>(@"auth/validateUserToken?userToken=" + token + "&userEmail=" + username);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+    }
+}

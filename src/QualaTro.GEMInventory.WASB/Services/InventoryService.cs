@@ -1,0 +1,206 @@
+using QualaTro.GEMInventory.Model;
+using Microsoft.Extensions.Configuration;
+
+namespace QualaTro.GEMInventory.WASB.Services
+{
+    public class InventoryService : IInventoryService
+    {
+        public HttpClient _httpClient { get; }
+
+        public InventoryService(HttpClient httpClient, IConfiguration Configuration)
+        {
+            httpClient.BaseAddress = new Uri(Configuration["APIBaseURL"]);
+            httpClient.DefaultRequestHeaders.Add("User-Agent", "BlazorServer");
+            _httpClient = httpClient;
+        }
+
+        public async Task<AddInventoryResponce> Add(AddInventoryRequest request)
+        {
+            try
+            {
+                string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(request);
+                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/add");
+                client.Content = new StringContent(requestData);
+                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(client);
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    var signalRData = Newtonsoft.Json.JsonConvert.DeserializeObject<AddInventoryResponce>(await response.Content.ReadAsStringAsync());
+                    if (signalRData is not null) return await Task.FromResult(signalRData);
+                    else return new AddInventoryResponce(response.StatusCode);
+                }
+                else return new AddInventoryResponce(response.StatusCode);
+            }
+            catch (Exception ex)
+            {
+                return new AddInventoryResponce(System.Net.HttpStatusCode.NotFound, ex.Message);
+            }
+        }
+
+        public async Task<bool> AddItem(InventoryItem item)
+        {
+            try
+            {
+                string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(item);
+                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/addItem");
+                client.Content = new StringContent(requestData);
+                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(client);
+                var signalRData = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
+                return await Task.FromResult(signalRData);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        public async Task<bool> InsertItemImages(List<InventoryItemImage> inventoryItemImages)
+        {
+            try
+            {
+                string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(inventoryItemImages);
+                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/addItemImages");
+                client.Content = new StringContent(requestData);
+                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(client);
+                var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
+                return await Task.FromResult(returnResult);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        public async Task<bool> InsertOwnershipData(Ownership ownership)
+        {
+            try
+            {
+                string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(ownership);
+                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/updateOwnership");
+                client.Content = new StringContent(requestData);
+                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(client);
+                var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
+                return await Task.FromResult(returnResult);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        public async Task<List<InventoryItemForDisplay>?> GetMyInventoryItems(string username)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<List<InventoryItemForDisplay>>(@"items/getMyInventoryItems?username=" + username);
+
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+        public async Task<bool> InsertPartnershipData(Partnership partnership)
+        {
+            try
+            {
+                string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(partnership);
+                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/addPartnership");
+                client.Content = new StringContent(requestData);
+                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(client);
+                var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
+                return await Task.FromResult(returnResult);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        public async Task<InventoryItem?> GetInventoryItem(string itemId)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<InventoryItem>(@"items/getInventoryItem?itemId=" + itemId);
+
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+        public async Task<bool> EditItem(InventoryItem item)
+        {
+            try
+            {
+                string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(item);
+                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/editItem");
+                client.Content = new StringContent(requestData);
+                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(client);
+                var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
+                return await Task.FromResult(returnResult);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        public async Task<Partnership?> GetPartnership(string itemId)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<Partnership>(@"items/getInventoryItemPartnership?itemId=" + itemId);
+
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+        public async Task<CreditSale?> GetItemCreditSale(string itemId)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<CreditSale>(@"items/getInventoryItemCreditSale?itemId=" + itemId);
+
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+        public async Task<string?> GetInventoryItemVideo(string itemId)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<string>(@"items/getInventoryItemVideo?itemId=" + itemId);
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<string>?> GetInventoryItemImages(string itemId)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<List<string>>(@"items/getInventoryItemImages?itemId=" + itemId);
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+    }
+}
