@@ -126,8 +126,8 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
             SelectedIntensity = (Intensity)Enum.Parse(typeof(Intensity), item.Intensity);
             SelectedTreatment = (Treatment)Enum.Parse(typeof(Treatment), item.Treatment);
             var size = CovertSizeToTuple(item.Size);
-            ItemWidth = size.Item1;
-            ItemHeight = size.Item2;
+            ItemLength = size.Item1;
+            ItemWidth = size.Item2;
             ItemHeight = size.Item3;
             HasCertificate = item.HasCertificate;
             if (HasCertificate)
@@ -140,7 +140,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
         {
             if (!String.IsNullOrEmpty(size) && !String.IsNullOrWhiteSpace(size))
             {
-                var splits = size.Split(" mm x ");
+                var splits = size.Replace(" mm", string.Empty).Split(" x ");
                 return new Tuple<double, double, double>(ConvertStringToDouble(splits[0]), ConvertStringToDouble(splits[1]), ConvertStringToDouble(splits[2]));
             }
             return new Tuple<double, double, double>(0, 0, 0);
@@ -207,7 +207,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                                         Clarity = SelectedClarity.ToString(),
                                         Intensity = SelectedIntensity.ToString(),
                                         Treatment = SelectedTreatment.ToString(),
-                                        Size = $"{ItemWidth} mm x {ItemHeight} mm x {ItemHeight} mm",
+                                        Size = $"{ItemLength} mm x {ItemWidth} mm x {ItemHeight} mm",
                                         HasCertificate = this.HasCertificate,
                                         CertificateID = HasCertificate ? CertificateID : string.Empty,
                                         
@@ -540,9 +540,9 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
 
         private void AddCheckBox(RenderTreeBuilder builder, int sequence, bool value, Action<bool> setValue, string text)
         {
-            builder.OpenComponent<MudCheckBox<string>>(sequence);
-            builder.AddAttribute(sequence + 1, "Checked", value);
-            builder.AddAttribute(sequence + 2, "CheckedChanged", EventCallback.Factory.Create<bool>(this, setValue));
+            builder.OpenComponent<MudCheckBox<bool>>(sequence);
+            builder.AddAttribute(sequence + 1, "Value", value);
+            builder.AddAttribute(sequence + 2, "ValueChanged", EventCallback.Factory.Create<bool>(this, setValue));
             builder.AddAttribute(sequence + 3, "ChildContent", (RenderFragment)(label => label.AddContent(0, text)));
             builder.CloseComponent();
         }

@@ -1,0 +1,6 @@
+namespace QualaTro.GEMInventory.WASB
+{
+    public class EmptyOrNullStringFoundException : Exception
+    {
+    }
+}
