@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
+using MudBlazor;
 using QualaTro.GEMInventory.Model;
 using QualaTro.GEMInventory.WASB.Providers;
 using QualaTro.GEMInventory.WASB.Services;
@@ -18,7 +19,7 @@ namespace QualaTro.GEMInventory.Tests;
 /// Renders the app's pages with the services Program.cs registers, their HttpClients reaching the API stand-in in process,
 /// and the browser's localStorage kept in memory.
 /// </summary>
-public abstract class PageTest : BunitContext
+public abstract class PageTest : BunitContext, IAsyncLifetime
 {
     protected const string Password = "Secret#123";
 
@@ -38,8 +39,20 @@ public abstract class PageTest : BunitContext
 
     protected T Service<T>() where T : notnull => Services.GetRequiredService<T>();
 
+    /// <summary>Renders a page as App.razor does: under the authentication state, beside MudBlazor's popover and dialog providers.</summary>
     protected IRenderedComponent<CascadingAuthenticationState> RenderPage<TPage>(Action<ComponentParameterCollectionBuilder<TPage>> parameters = null) where TPage : IComponent
-        => Render<CascadingAuthenticationState>(state => state.AddChildContent(parameters ?? (_ => { })));
+        => Render<CascadingAuthenticationState>(state => state
+            .AddChildContent<MudPopoverProvider>()
+            .AddChildContent<MudDialogProvider>()
+            .AddChildContent(parameters ?? (_ => { })));
+
+    protected static void Fill(IRenderedComponent<IComponent> cut, string label, string value)
+        => cut.FindComponents<MudTextField<string>>().First(field => field.Instance.Label == label).Find("input,textarea").Change(value);
+
+    protected static void Click(IRenderedComponent<IComponent> cut, string text)
+        => cut.WaitForAssertion(() => cut.FindAll("button").First(button => button.TextContent.Trim() == text).Click(), TimeSpan.FromSeconds(10));
+
+    protected static void WaitFor(IRenderedComponent<IComponent> cut, Action assertion) => cut.WaitForAssertion(assertion, TimeSpan.FromSeconds(10));
 
     protected async Task Register(string email, string displayName)
     {
@@ -59,10 +72,29 @@ public abstract class PageTest : BunitContext
         await Service<CustomAuthenticationStateProvider>().MarkUserAsAuthenticated(response.Token, response.ExpiredOn, email);
     }
 
-    protected override void Dispose(bool disposing)
+    protected async Task AddItem(string id, ItemType type, string owner, string partner = null)
     {
-        api.Dispose();
-        base.Dispose(disposing);
+        var response = await Service<IInventoryService>().Add(new AddInventoryRequest
+        {
+            NewInventoryItem = new InventoryItem
+            {
+                ID = id, Type = type, Description = "Blue sapphire", Color = "Blue", CurrentWeightInCarat = 2.5, Cost = "1000", Price = "1500",
+                Clarity = "EyeClean", Intensity = "Vivid", Treatment = "Unheated", Size = "5 mm x 4 mm x 3 mm", Image = "iVBORw0KGgo=",
+                AddedBy = owner, HasAPartnership = partner != null, PartnershipID = partner
+            },
+            NewInventoryItemOwnership = new AddOwnershipRequst { ItemId = id, CurrentOwner = owner },
+            NewInventoryItemPartnership = partner == null ? null : new AddPartnershipRequest { ItemID = id, PartnerID = partner, Presentage = 25 },
+            NewInventoryItemImages = new List<InventoryItemImage> { new InventoryItemImage { ItemId = id, ItemImage = "/9j/4AAQ" } }
+        });
+        Assert.True(response.OverallResult);
+    }
+
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    async Task IAsyncLifetime.DisposeAsync()
+    {
+        await base.DisposeAsync();
+        await api.DisposeAsync();
     }
 
     private sealed class LocalStorageJSRuntime(IJSRuntime browser) : IJSRuntime
