@@ -47,7 +47,7 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
             .AddChildContent(parameters ?? (_ => { })));
 
     protected static void Fill(IRenderedComponent<IComponent> cut, string label, string value)
-        => cut.FindComponents<MudTextField<string>>().First(field => field.Instance.Label == label).Find("input,textarea").Change(value);
+        => cut.WaitForAssertion(() => cut.FindComponents<MudTextField<string>>().First(field => field.Instance.Label == label).Find("input,textarea").Change(value), TimeSpan.FromSeconds(10));
 
     protected static void Click(IRenderedComponent<IComponent> cut, string text)
         => cut.WaitForAssertion(() => cut.FindAll("button").First(button => button.TextContent.Trim() == text).Click(), TimeSpan.FromSeconds(10));
