@@ -31,12 +31,24 @@ public class ApiPageTests : PageTest
     }
 
     [Fact]
-    public async Task RegisterUserRefusesAWeakPasswordAndATakenEmail()
+    public async Task RegisterUserRefusesEmptyFieldsAWeakPasswordMismatchesAndTakenDetails()
     {
         var cut = RenderPage<RegisterUser>();
+        Click(cut, "Register");
+        WaitFor(cut, () => Assert.Contains("Please fill all required detalis.", cut.Markup));
+
         FillRegistration(cut, "ann@example.com", "secret#123");
         Click(cut, "Register");
         WaitFor(cut, () => Assert.Contains("Uppercase characters(A-Z) required.", cut.Markup));
+
+        Fill(cut, "Confirm Password", "Secret#1234");
+        Click(cut, "Register");
+        WaitFor(cut, () => Assert.Contains("Password and Confirm Password are not matched.", cut.Markup));
+
+        await Service<IUserService>().RegisterUser(new UserDetails { UserEmail = "bob@example.com", DisplayName = "Bob Fernando", MobileNumber = "0771234567" });
+        FillRegistration(cut, "ann@example.com", "Secret#123");
+        Click(cut, "Register");
+        WaitFor(cut, () => Assert.Contains("Entered mobile number is registed with another user.", cut.Markup));
 
         await Register("ann@example.com", "Ann Perera");
         FillRegistration(cut, "ann@example.com", "Secret#123");
