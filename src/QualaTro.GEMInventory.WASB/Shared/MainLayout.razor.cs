@@ -99,8 +99,7 @@ namespace QualaTro.GEMInventory.WASB.Shared
                 return;
             }
 
-            var username = await LocalStorage.GetItemAsync<string>("username");
-            var results = await UserService.SearchConnections(new SearchRequest { SearchText = SearchText, RequesterEmail = username });
+            var results = await UserService.SearchConnections(new SearchRequest { SearchText = SearchText, RequesterEmail = LoggedUser.UserEmail });
 
             DialogParameters<ConnectionSerachResultDialog> parameters = new DialogParameters<ConnectionSerachResultDialog>
             {
