@@ -44,6 +44,7 @@ namespace QualaTro.GEMInventory.Model
     public class ChangePasswordRequest
     {
         public string UserEmail { get; set; }
+        public string CurrentPassword { get; set; }
         public string NewPassword { get; set; }
     }
 

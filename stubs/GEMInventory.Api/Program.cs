@@ -85,7 +85,8 @@ app.MapPost("user/getUserPassword", (UsernameRequest request, Store store) => st
     store.Users.TryGetValue(request.Username ?? string.Empty, out var user) ? new ChangePasswordRespose { CurrentPassword = user.Password } : null));
 app.MapPost("user/changeUserPassword", (ChangePasswordRequest request, Store store) => store.Locked(() =>
 {
-    if (!store.Users.TryGetValue(request.UserEmail ?? string.Empty, out var user) || string.IsNullOrEmpty(request.NewPassword))
+    if (!store.Users.TryGetValue(request.UserEmail ?? string.Empty, out var user) || user.Password != request.CurrentPassword
+        || string.IsNullOrEmpty(request.NewPassword))
     {
         return false;
     }

@@ -70,6 +70,11 @@ public class ApiPageTests : PageTest
 
         WaitFor(cut, () => Assert.Equal(new[] { "2", "1", "0" }, cut.FindAll("h5").Select(count => count.TextContent)));
         Assert.Contains("Hello, Ann Perera", cut.Markup);
+
+        await Service<ILocalStorageService>().SetItemAsync("username", "gone@example.com");
+        var unknown = RenderPage<Home>();
+        WaitFor(unknown, () => Assert.Equal(new[] { "0", "0", "0" }, unknown.FindAll("h5").Select(count => count.TextContent)));
+        Assert.Contains("Hello, </h4>", unknown.Markup);
     }
 
     [Fact]
@@ -89,6 +94,36 @@ public class ApiPageTests : PageTest
         var user = await Service<IUserService>().GetUser("ann@example.com");
         Assert.Equal("Ann Silva", user.DisplayName);
         Assert.Equal("Kandy", user.Address);
+
+        Click(cut, "Edit Details");
+        cut.FindComponent<MyProfile>().Instance.UserID = "gone@example.com";
+        Click(cut, "Save Details");
+        WaitFor(cut, () => Assert.Contains("Unable to save the details.", Service<MudBlazor.ISnackbar>().ShownSnackbars.Select(snackbar => snackbar.Message)));
+        Assert.Contains("Save Details", cut.Markup);
+        Assert.Empty(cut.FindComponents<MudBlazor.MudSkeleton>());
+
+        await Service<ILocalStorageService>().SetItemAsync("username", "gone@example.com");
+        var unknown = RenderPage<MyProfile>();
+        WaitFor(unknown, () => Assert.EndsWith("error/User not found", Navigation.Uri));
+    }
+
+    [Fact]
+    public async Task MyProfileShowsTheUsersAndConnectionsPictures()
+    {
+        var users = Service<IUserService>();
+        Assert.True(await users.RegisterUser(new UserDetails { UserEmail = "ann@example.com", DisplayName = "Ann Perera", Password = QuateTor.Security.Crypto.EncryptionProvider.SHA256Encrypt(Password, "ann@example.com"), ProfilePicture = "data:image/png;base64,QU5O" }));
+        Assert.True(await users.RegisterUser(new UserDetails { UserEmail = "bob@example.com", DisplayName = "Bob Fernando", ProfilePicture = "data:image/png;base64,Qk9C" }));
+        Assert.True(await users.AddConnection(new AddConnecationRequest { RequesterEmail = "bob@example.com", RequesterDisplayName = "Bob Fernando", ConnectionEmail = "ann@example.com" }));
+        var found = await users.SearchConnections(new SearchRequest { SearchText = "bob", RequesterEmail = "ann@example.com" });
+        Assert.True(await users.AcceptConnection(new ChangeConnectionRequest { RequesterEmail = "ann@example.com", LinkID = found.Single().LinkID }));
+        await SignIn("ann@example.com");
+
+        var cut = RenderPage<MyProfile>();
+        WaitFor(cut, () => Assert.Contains("Member Since", cut.Markup));
+        cut.FindAll(".mud-tab").First(tab => tab.TextContent.Contains("MY CONNECTIONS")).Click();
+
+        WaitFor(cut, () => Assert.Contains("data:image/png;base64,Qk9C", cut.FindAll("img").Select(image => image.GetAttribute("src"))));
+        Assert.Contains("data:image/png;base64,QU5O", cut.FindAll("img").Select(image => image.GetAttribute("src")));
     }
 
     [Fact]
@@ -112,6 +147,10 @@ public class ApiPageTests : PageTest
         WaitFor(cut, () => Assert.Contains("Password changed.", Service<MudBlazor.ISnackbar>().ShownSnackbars.Select(snackbar => snackbar.Message)));
         var stored = await Service<IUserService>().GetPasswordDetails(new UsernameRequest { Username = "ann@example.com" });
         Assert.Equal(QuateTor.Security.Crypto.EncryptionProvider.SHA256Encrypt("Better#456", "ann@example.com"), stored.CurrentPassword);
+
+        Assert.False(await Service<IUserService>().ChangePassword(new ChangePasswordRequest { UserEmail = "ann@example.com", NewPassword = "anything" }));
+        stored = await Service<IUserService>().GetPasswordDetails(new UsernameRequest { Username = "ann@example.com" });
+        Assert.Equal(QuateTor.Security.Crypto.EncryptionProvider.SHA256Encrypt("Better#456", "ann@example.com"), stored.CurrentPassword);
     }
 
     [Fact]
@@ -126,6 +165,13 @@ public class ApiPageTests : PageTest
         WaitFor(cut, () => Assert.Contains("Bob Fernando", cut.Markup));
         Assert.Equal(new[] { "Bob", "Fernando" }, cut.FindComponents<MudBlazor.MudTextField<string>>().Select(field => field.Instance.Value));
         Assert.Contains("BF", cut.Markup);
+
+        Assert.True(await Service<IUserService>().RegisterUser(new UserDetails { UserEmail = "cal@example.com", DisplayName = "Cal Silva", ProfilePicture = "data:image/png;base64,Q0FM" }));
+        var pictured = RenderPage<Profile>(parameters => parameters.Add(page => page.UserID, "cal@example.com"));
+        WaitFor(pictured, () => Assert.Equal("data:image/png;base64,Q0FM", pictured.Find(".mud-avatar img").GetAttribute("src")));
+
+        var unknown = RenderPage<Profile>(parameters => parameters.Add(page => page.UserID, "nobody@example.com"));
+        WaitFor(unknown, () => Assert.EndsWith("error/User not found", Navigation.Uri));
     }
 
     private static void FillRegistration(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> cut, string email, string password)

@@ -26,6 +26,8 @@ public class InventoryTests : PageTest
         Fill(cut, "Price", "1500");
         var uploads = cut.FindComponents<InputFile>();
         uploads[0].UploadFiles(InputFileContent.CreateFromBinary(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, "key.png", contentType: "image/png"));
+        uploads[1].UploadFiles(InputFileContent.CreateFromBinary(new byte[600000], "large.jpg", contentType: "image/jpeg"));
+        WaitFor(cut, () => Assert.Contains("Please select images which size less than or equal 500KB", cut.Markup));
         uploads[1].UploadFiles(InputFileContent.CreateFromBinary(new byte[] { 0xFF, 0xD8, 0xFF }, "side.jpg", contentType: "image/jpeg"));
         Click(cut, "Add Item");
 
@@ -86,8 +88,13 @@ public class InventoryTests : PageTest
         await Register("ann@example.com", "Ann Perera");
         await SignIn("ann@example.com");
         await AddItem("G-1", ItemType.Gem, "ann@example.com");
+        var stored = await Service<IInventoryService>().GetInventoryItem("G-1");
+        stored.OriginalState = ItemState.Rough;
+        stored.CurrentState = ItemState.Polished;
+        Assert.True(await Service<IInventoryService>().EditItem(stored));
         var cut = RenderPage<EditItem>(parameters => parameters.Add(page => page.ItemID, "G-1"));
         WaitFor(cut, () => Assert.Equal(new[] { 5.0, 4.0, 3.0 }, SizeFields(cut).Select(field => field.Instance.Value)));
+        Assert.Equal(ItemState.Polished, cut.FindComponents<MudBlazor.MudSelect<ItemState>>().Single(select => select.Instance.Label == "Current State").Instance.Value);
 
         Fill(cut, "Description", "Pink sapphire");
         SizeFields(cut)[2].Find("input").Change("2");
@@ -97,6 +104,7 @@ public class InventoryTests : PageTest
         var item = await Service<IInventoryService>().GetInventoryItem("G-1");
         Assert.Equal("Pink sapphire", item.Description);
         Assert.Equal("5 mm x 4 mm x 2 mm", item.Size);
+        Assert.Equal((ItemState.Polished, ItemState.Rough), (item.CurrentState, item.OriginalState));
         Assert.Equal("data:image/png;base64,iVBORw0KGgo=", item.Image);
     }
 

@@ -163,6 +163,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                             {
                                 var passwordRequest = new ChangePasswordRequest()
                                 {
+                                    CurrentPassword = EncryptedCurrentPassword,
                                     NewPassword = EncryptedNewPassword,
                                     UserEmail = Username
                                 };

@@ -119,7 +119,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                         item.AddContent(9, Text(Typo.h4, "mb-4", null, greeting =>
                         {
                             greeting.AddContent(10, "Hello, ");
-                            greeting.AddContent(11, LoggedUser.DisplayName);
+                            greeting.AddContent(11, LoggedUser?.DisplayName);
                         }));
                         item.AddContent(12, Text(Typo.h6, "mb-4", null, "Discover GemsTrack, the ultimate ERP for your gemstone business. Key features: inventory management & organization, secure and tracking."));
                     }));

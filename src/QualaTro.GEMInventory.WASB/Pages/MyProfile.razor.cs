@@ -115,6 +115,11 @@ namespace QualaTro.GEMInventory.WASB.Pages
                         TotalInventoryItemsCount = OwnItemsCount.GemCount + OwnItemsCount.JewelryCount + OwnItemsCount.DiamondCount;
                     }
                 }
+                else
+                {
+                    NavigationManager.NavigateTo("error/User not found", false, false);
+                    return;
+                }
 
                 IsLoading = false;
             }
@@ -167,6 +172,11 @@ namespace QualaTro.GEMInventory.WASB.Pages
                 IsLoading = false;
                 EnableEdit = false;
                 TextFieldVariant = Variant.Text;
+            }
+            else
+            {
+                IsLoading = false;
+                Snackbar.Add("Unable to save the details.", Severity.Error);
             }
         }
 
@@ -310,7 +320,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
             builder.AddComponentParameter(2, "Color", Color.Tertiary);
             if (Me.ProfilePicture != null)
             {
-                builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(avatar => AddImage(avatar, "LoggedUser.ProfilePicture")));
+                builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(avatar => AddImage(avatar, Me.ProfilePicture)));
             }
             else
             {
@@ -539,7 +549,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                     identity.AddComponentParameter(2, "Color", Color.Tertiary);
                     if (friend.FriendProfilePic != null)
                     {
-                        identity.AddComponentParameter(3, "ChildContent", (RenderFragment)(avatar => AddImage(avatar, "friend.FriendProfilePic")));
+                        identity.AddComponentParameter(3, "ChildContent", (RenderFragment)(avatar => AddImage(avatar, friend.FriendProfilePic)));
                     }
                     else
                     {

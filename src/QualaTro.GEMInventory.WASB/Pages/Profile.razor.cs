@@ -118,6 +118,11 @@ public partial class Profile : ComponentBase
                         TotalInventoryItemsCount = OwnItemsCount.GemCount + OwnItemsCount.JewelryCount + OwnItemsCount.DiamondCount;
                     }
                 }
+                else
+                {
+                    NavigationManager.NavigateTo("error/User not found", false, false);
+                    return;
+                }
 
 
                 IsLoading = false;

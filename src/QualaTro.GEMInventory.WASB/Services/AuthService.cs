@@ -32,7 +32,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                return await _httpClient.GetFromJsonAsync<bool>(@"auth/validateUserToken?userToken=" + token + "&userEmail=" + username);
+                return await _httpClient.GetFromJsonAsync<bool>(@"auth/validateUserToken?userToken=" + Uri.EscapeDataString(token ?? string.Empty) + "&userEmail=" + Uri.EscapeDataString(username ?? string.Empty));
             }
             catch (Exception ex)
             {

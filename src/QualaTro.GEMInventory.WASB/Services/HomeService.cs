@@ -18,7 +18,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                return await _httpClient.GetFromJsonAsync<OwnItemsCount>(@"home/getOwnItemCount?owner=" + owner);
+                return await _httpClient.GetFromJsonAsync<OwnItemsCount>(@"home/getOwnItemCount?owner=" + Uri.EscapeDataString(owner ?? string.Empty));
             }
             catch (Exception ex)
             {

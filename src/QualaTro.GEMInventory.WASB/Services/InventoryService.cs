@@ -95,7 +95,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                return await _httpClient.GetFromJsonAsync<List<InventoryItemForDisplay>>(@"items/getMyInventoryItems?username=" + username);
+                return await _httpClient.GetFromJsonAsync<List<InventoryItemForDisplay>>(@"items/getMyInventoryItems?username=" + Uri.EscapeDataString(username ?? string.Empty));
 
             }
             catch (Exception ex)

@@ -18,7 +18,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                return await _httpClient.GetFromJsonAsync<List<DisplayNotificationItem>>(@"notifications/get?username=" + userid);
+                return await _httpClient.GetFromJsonAsync<List<DisplayNotificationItem>>(@"notifications/get?username=" + Uri.EscapeDataString(userid ?? string.Empty));
             }
             catch (Exception ex)
             {
@@ -30,7 +30,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                return await _httpClient.GetFromJsonAsync<int>(@"notifications/getCount?username=" + userID);
+                return await _httpClient.GetFromJsonAsync<int>(@"notifications/getCount?username=" + Uri.EscapeDataString(userID ?? string.Empty));
             }
             catch (Exception ex)
             {

@@ -100,6 +100,11 @@ namespace QualaTro.GEMInventory.WASB.Shared
             }
 
             var results = await UserService.SearchConnections(new SearchRequest { SearchText = SearchText, RequesterEmail = LoggedUser.UserEmail });
+            if (results == null)
+            {
+                Snackbar.Add("Unable to search the users.", Severity.Error);
+                return;
+            }
 
             DialogParameters<ConnectionSerachResultDialog> parameters = new DialogParameters<ConnectionSerachResultDialog>
             {

@@ -138,10 +138,16 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
 
         private async Task UploadImageFiles(IReadOnlyList<IBrowserFile> files)
         {
+            ImageSizeErrorMessage = null;
             foreach (var file in files)
             {
+                if (file.Size > 512000)
+                {
+                    ImageSizeErrorMessage = "Please select images which size less than or equal 500KB";
+                    continue;
+                }
                 byte[] _buffer = new byte[file.Size];
-                await file.OpenReadStream(512000).ReadAsync(_buffer);
+                await file.OpenReadStream(512000).ReadExactlyAsync(_buffer);
                 var base64String = Convert.ToBase64String(_buffer);
                 var selecedImage = new ImageSelectData()
                 {
@@ -163,7 +169,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                 return;
             }
             byte[] _buffer = new byte[file.Size];
-            await file.OpenReadStream(5242880).ReadAsync(_buffer);
+            await file.OpenReadStream(5242880).ReadExactlyAsync(_buffer);
             KeyImageBase64String = Convert.ToBase64String(_buffer);
         }       
         
@@ -209,7 +215,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
             if (file != null)
             {
                 byte[] _buffer = new byte[file.Size];
-                await file.OpenReadStream(_maxFileSize).ReadAsync(_buffer);
+                await file.OpenReadStream(_maxFileSize).ReadExactlyAsync(_buffer);
                 return _buffer;
             }
 

@@ -64,6 +64,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
         public List<Friend> Friends { get; set; } = new List<Friend>();
         public GemCategory SelectedGemCategory { get; set; } = GemCategory.Other;
         public ItemState SelectedCurrentState { get; set; } = ItemState.Rough;
+        public ItemState SelectedOriginalState { get; set; }
         public string Cost { get; set; } = "0.00";
         public string Price { get; set; } = "0.00";
         public Shape SelectedShape { get; set; } = Shape.Other;
@@ -119,7 +120,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
             CurrentWeightInCarat = item.CurrentWeightInCarat;
             OriginalWeightInCarat = item.OriginalWeightInCarat != null ? item.OriginalWeightInCarat.Value : 0;
             SelectedCurrentState = item.CurrentState;
-            SelectedCurrentState = item.OriginalState;
+            SelectedOriginalState = item.OriginalState;
             LocationOfOrigin = item.LocationOfOrigin;
             CounrtyOfOrigin = item.CounrtyOfOrigin;
             SelectedClarity = (Clarity)Enum.Parse(typeof(Clarity), item.Clarity);
@@ -201,7 +202,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                                         CurrentWeightInCarat = CurrentWeightInCarat,
                                         OriginalWeightInCarat = OriginalWeightInCarat,
                                         CurrentState = SelectedCurrentState,
-                                        OriginalState = SelectedCurrentState,
+                                        OriginalState = SelectedOriginalState,
                                         LocationOfOrigin = LocationOfOrigin,
                                         CounrtyOfOrigin = CounrtyOfOrigin,
                                         Clarity = SelectedClarity.ToString(),
