@@ -98,9 +98,12 @@ public class ApiPageTests : PageTest
         Click(cut, "Edit Details");
         cut.FindComponent<MyProfile>().Instance.UserID = "gone@example.com";
         Click(cut, "Save Details");
-        WaitFor(cut, () => Assert.Contains("Unable to save the details.", Service<MudBlazor.ISnackbar>().ShownSnackbars.Select(snackbar => snackbar.Message)));
-        Assert.Contains("Save Details", cut.Markup);
-        Assert.Empty(cut.FindComponents<MudBlazor.MudSkeleton>());
+        WaitFor(cut, () =>
+        {
+            Assert.Contains("Unable to save the details.", Service<MudBlazor.ISnackbar>().ShownSnackbars.Select(snackbar => snackbar.Message));
+            Assert.Contains("Save Details", cut.Markup);
+            Assert.Empty(cut.FindComponents<MudBlazor.MudSkeleton>());
+        });
 
         await Service<ILocalStorageService>().SetItemAsync("username", "gone@example.com");
         var unknown = RenderPage<MyProfile>();
@@ -110,13 +113,9 @@ public class ApiPageTests : PageTest
     [Fact]
     public async Task MyProfileShowsTheUsersAndConnectionsPictures()
     {
-        var users = Service<IUserService>();
-        Assert.True(await users.RegisterUser(new UserDetails { UserEmail = "ann@example.com", DisplayName = "Ann Perera", Password = QuateTor.Security.Crypto.EncryptionProvider.SHA256Encrypt(Password, "ann@example.com"), ProfilePicture = "data:image/png;base64,QU5O" }));
-        Assert.True(await users.RegisterUser(new UserDetails { UserEmail = "bob@example.com", DisplayName = "Bob Fernando", ProfilePicture = "data:image/png;base64,Qk9C" }));
-        Assert.True(await users.AddConnection(new AddConnecationRequest { RequesterEmail = "bob@example.com", RequesterDisplayName = "Bob Fernando", ConnectionEmail = "ann@example.com" }));
-        var found = await users.SearchConnections(new SearchRequest { SearchText = "bob", RequesterEmail = "ann@example.com" });
-        Assert.True(await users.AcceptConnection(new ChangeConnectionRequest { RequesterEmail = "ann@example.com", LinkID = found.Single().LinkID }));
-        await SignIn("ann@example.com");
+        await Register("ann@example.com", "Ann Perera", "data:image/png;base64,QU5O");
+        await Register("bob@example.com", "Bob Fernando", "data:image/png;base64,Qk9C");
+        await Connect("ann@example.com", "Ann Perera", "bob@example.com");
 
         var cut = RenderPage<MyProfile>();
         WaitFor(cut, () => Assert.Contains("Member Since", cut.Markup));
@@ -166,7 +165,7 @@ public class ApiPageTests : PageTest
         Assert.Equal(new[] { "Bob", "Fernando" }, cut.FindComponents<MudBlazor.MudTextField<string>>().Select(field => field.Instance.Value));
         Assert.Contains("BF", cut.Markup);
 
-        Assert.True(await Service<IUserService>().RegisterUser(new UserDetails { UserEmail = "cal@example.com", DisplayName = "Cal Silva", ProfilePicture = "data:image/png;base64,Q0FM" }));
+        await Register("cal@example.com", "Cal Silva", "data:image/png;base64,Q0FM");
         var pictured = RenderPage<Profile>(parameters => parameters.Add(page => page.UserID, "cal@example.com"));
         WaitFor(pictured, () => Assert.Equal("data:image/png;base64,Q0FM", pictured.Find(".mud-avatar img").GetAttribute("src")));
 

@@ -78,13 +78,4 @@ public class ConnectionTests : PageTest
         cut.FindComponents<MudBlazor.MudTextField<string>>().Single(field => field.Instance.Placeholder == "Search users").Find("input").Change(text);
         cut.FindAll("button").First(button => button.InnerHtml.Contains("M15.5 14h")).Click();
     }
-
-    private async Task Connect(string requester, string requesterName, string connection)
-    {
-        var users = Service<IUserService>();
-        Assert.True(await users.AddConnection(new AddConnecationRequest { RequesterEmail = requester, RequesterDisplayName = requesterName, ConnectionEmail = connection }));
-        var found = await users.SearchConnections(new SearchRequest { SearchText = requester, RequesterEmail = connection });
-        Assert.True(await users.AcceptConnection(new ChangeConnectionRequest { RequesterEmail = connection, LinkID = found.Single().LinkID }));
-        await SignIn(requester);
-    }
 }

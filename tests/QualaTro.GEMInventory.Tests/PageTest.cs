@@ -54,7 +54,7 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
 
     protected static void WaitFor(IRenderedComponent<IComponent> cut, Action assertion) => cut.WaitForAssertion(assertion, TimeSpan.FromSeconds(10));
 
-    protected async Task Register(string email, string displayName)
+    protected async Task Register(string email, string displayName, string profilePicture = null)
     {
         Assert.True(await Service<IUserService>().RegisterUser(new UserDetails
         {
@@ -62,8 +62,18 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
             DisplayName = displayName,
             Password = EncryptionProvider.SHA256Encrypt(Password, email),
             MobileNumber = $"07700000{++mobileNumber:D2}",
+            ProfilePicture = profilePicture,
             Status = UserStatus.Active
         }));
+    }
+
+    protected async Task Connect(string requester, string requesterName, string connection)
+    {
+        var users = Service<IUserService>();
+        Assert.True(await users.AddConnection(new AddConnecationRequest { RequesterEmail = requester, RequesterDisplayName = requesterName, ConnectionEmail = connection }));
+        var found = await users.SearchConnections(new SearchRequest { SearchText = requester, RequesterEmail = connection });
+        Assert.True(await users.AcceptConnection(new ChangeConnectionRequest { RequesterEmail = connection, LinkID = found.Single().LinkID }));
+        await SignIn(requester);
     }
 
     protected async Task SignIn(string email)
