@@ -24,7 +24,7 @@ public class ApiPageTests : PageTest
 
         Click(cut, "Register");
 
-        WaitFor(cut, () => Assert.EndsWith("registration-success/Ann Perera", Navigation.Uri));
+        WaitFor(cut, () => Assert.EndsWith("registration-success/Ann%20Perera", Navigation.Uri));
         var user = await Service<IUserService>().GetUser("ann@example.com");
         Assert.Equal("Perera", user.LastName);
         Assert.Equal(UserStatus.Active, await Service<IUserService>().IsUserExists("ann@example.com"));

@@ -127,6 +127,10 @@ public partial class Profile : ComponentBase
 
                 IsLoading = false;
             }
+            else
+            {
+                NavigationManager.NavigateTo("error/User not found", false, false);
+            }
         }
         else
         {

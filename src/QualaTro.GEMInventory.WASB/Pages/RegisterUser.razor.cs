@@ -82,7 +82,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
 
                                         if (PIN == ConfirmPIN)
                                         {
-                                            if (PIN.Length == 4)
+                                            if ((PIN ?? throw new EmptyOrNullStringFoundException()).Length == 4)
                                             {
                                                 bool isMobileNumberExists = await this.UserService.IsMobileNumberExists(this.MobileNumber);
                                                 if (isMobileNumberExists)
@@ -107,7 +107,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                                                     bool isRegistered = await UserService.RegisterUser(userDetails);
                                                     if (isRegistered)
                                                     {
-                                                        NavigationManager.NavigateTo("registration-success/" + text);
+                                                        NavigationManager.NavigateTo("registration-success/" + Uri.EscapeDataString(text));
 
                                                     }
                                                     else 

@@ -66,7 +66,7 @@ namespace QualaTro.GEMInventory.WASB.Services
             }
             catch (Exception)
             {
-                return false;
+                throw;
             }
         }
 

@@ -147,7 +147,8 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                     continue;
                 }
                 byte[] _buffer = new byte[file.Size];
-                await file.OpenReadStream(512000).ReadExactlyAsync(_buffer);
+                await using var stream = file.OpenReadStream(512000);
+                await stream.ReadExactlyAsync(_buffer);
                 var base64String = Convert.ToBase64String(_buffer);
                 var selecedImage = new ImageSelectData()
                 {
@@ -169,7 +170,8 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                 return;
             }
             byte[] _buffer = new byte[file.Size];
-            await file.OpenReadStream(5242880).ReadExactlyAsync(_buffer);
+            await using var stream = file.OpenReadStream(5242880);
+            await stream.ReadExactlyAsync(_buffer);
             KeyImageBase64String = Convert.ToBase64String(_buffer);
         }       
         
@@ -179,7 +181,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
             LoadingMessage = "UPLOADING THE VIDEO, PLEASE WAIT";
             try
             {
-                var fileContent = new MultipartFormDataContent();
+                using var fileContent = new MultipartFormDataContent();
                 var _streamContent = new StreamContent(file.OpenReadStream(_maxFileSize));
                 _streamContent.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
                 var ext = file.Name.Split('.').Last();
@@ -215,7 +217,8 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
             if (file != null)
             {
                 byte[] _buffer = new byte[file.Size];
-                await file.OpenReadStream(_maxFileSize).ReadExactlyAsync(_buffer);
+                await using var stream = file.OpenReadStream(_maxFileSize);
+                await stream.ReadExactlyAsync(_buffer);
                 return _buffer;
             }
 
