@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using QualaTro.GEMInventory.WASB.Services;
 using QualaTro.GEMInventory.WASB.Shared;
 using System.Threading.Tasks;
@@ -9,11 +10,11 @@ namespace QualaTro.GEMInventory.WASB.Pages
     [Route("/helloworld")]
     public class HelloWorld : ComponentBase
     {
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "h1");
-            __builder.AddContent(1, Responce);
-            __builder.CloseElement();
+            builder.OpenElement(0, "h1");
+            builder.AddContent(1, Responce);
+            builder.CloseElement();
         }
 
         public string Responce { get; set; }

@@ -305,8 +305,8 @@ namespace QualaTro.GEMInventory.WASB.Pages
         private void BuildProfileSummary(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudStack>(0);
-            builder.AddComponentParameter(1, "AlignItems", (AlignItems?)AlignItems.Center);
-            builder.AddComponentParameter(2, "Justify", (Justify?)Justify.FlexStart);
+            builder.AddComponentParameter(1, "AlignItems", AlignItems.Center);
+            builder.AddComponentParameter(2, "Justify", Justify.FlexStart);
             builder.AddComponentParameter(3, "Spacing", 2);
             builder.AddComponentParameter(4, "Class", "pt-4");
             builder.AddComponentParameter(5, "ChildContent", IsLoading ? (RenderFragment)BuildProfileSummarySkeleton : BuildProfileSummaryDetails);
@@ -536,7 +536,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
             if (wide)
             {
                 builder.AddComponentParameter(1, "Row", true);
-                builder.AddComponentParameter(2, "Justify", (Justify?)Justify.SpaceBetween);
+                builder.AddComponentParameter(2, "Justify", Justify.SpaceBetween);
             }
             builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(card =>
             {
@@ -558,7 +558,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                     identity.CloseComponent();
 
                     identity.OpenComponent<MudStack>(5);
-                    identity.AddComponentParameter(6, "Justify", (Justify?)Justify.Center);
+                    identity.AddComponentParameter(6, "Justify", Justify.Center);
                     identity.AddComponentParameter(7, "Spacing", 0);
                     identity.AddComponentParameter(8, "ChildContent", (RenderFragment)(names =>
                     {

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
 
 namespace QualaTro.GEMInventory.WASB.Shared.Errors
@@ -7,99 +8,99 @@ namespace QualaTro.GEMInventory.WASB.Shared.Errors
     [Route("/insufficient-rights")]
     public class InsufficientRights : ComponentBase
     {
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<MudBlazor.MudContainer>(0);
-            __builder.AddComponentParameter(1, "Fixed", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(false));
-            __builder.AddComponentParameter(2, "Class", (object)"d-flex align-center justify-center mud-width-full");
-            __builder.AddAttribute(3, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
+            builder.OpenComponent<MudContainer>(0);
+            builder.AddComponentParameter(1, "Fixed", false);
+            builder.AddComponentParameter(2, "Class", "d-flex align-center justify-center mud-width-full");
+            builder.AddAttribute(3, "ChildContent", (RenderFragment)(paper =>
             {
-                __builder2.OpenComponent<MudBlazor.MudPaper>(4);
-                __builder2.AddComponentParameter(5, "Width", (object)"800px");
-                __builder2.AddComponentParameter(6, "Elevation", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(0));
-                __builder2.AddComponentParameter(7, "Style", (object)"background-color:transparent");
-                __builder2.AddAttribute(8, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
+                paper.OpenComponent<MudPaper>(4);
+                paper.AddComponentParameter(5, "Width", "800px");
+                paper.AddComponentParameter(6, "Elevation", 0);
+                paper.AddComponentParameter(7, "Style", "background-color:transparent");
+                paper.AddAttribute(8, "ChildContent", (RenderFragment)(grid =>
                 {
-                    __builder3.OpenComponent<MudBlazor.MudGrid>(9);
-                    __builder3.AddAttribute(10, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
+                    grid.OpenComponent<MudGrid>(9);
+                    grid.AddAttribute(10, "ChildContent", (RenderFragment)(items =>
                     {
-                        __builder4.OpenComponent<MudBlazor.MudItem>(11);
-                        __builder4.AddComponentParameter(12, "xs", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(3));
-                        __builder4.AddAttribute(13, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                        items.OpenComponent<MudItem>(11);
+                        items.AddComponentParameter(12, "xs", 3);
+                        items.AddAttribute(13, "ChildContent", (RenderFragment)(image =>
                         {
-                            __builder5.OpenComponent<MudBlazor.MudImage>(14);
-                            __builder5.AddComponentParameter(15, "Src", (object)"img/norights.jpg");
-                            __builder5.AddComponentParameter(16, "Class", (object)"object-fill");
-                            __builder5.CloseComponent();
+                            image.OpenComponent<MudImage>(14);
+                            image.AddComponentParameter(15, "Src", "img/norights.jpg");
+                            image.AddComponentParameter(16, "Class", "object-fill");
+                            image.CloseComponent();
                         }));
-                        __builder4.CloseComponent();
-                        __builder4.AddMarkupContent(17, "\r\n            ");
-                        __builder4.OpenComponent<MudBlazor.MudDivider>(18);
-                        __builder4.AddComponentParameter(19, "Vertical", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(true));
-                        __builder4.CloseComponent();
-                        __builder4.AddMarkupContent(20, "\r\n            ");
-                        __builder4.OpenComponent<MudBlazor.MudItem>(21);
-                        __builder4.AddComponentParameter(22, "xs", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(9));
-                        __builder4.AddAttribute(23, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                        items.CloseComponent();
+                        items.AddMarkupContent(17, "\r\n            ");
+                        items.OpenComponent<MudDivider>(18);
+                        items.AddComponentParameter(19, "Vertical", true);
+                        items.CloseComponent();
+                        items.AddMarkupContent(20, "\r\n            ");
+                        items.OpenComponent<MudItem>(21);
+                        items.AddComponentParameter(22, "xs", 9);
+                        items.AddAttribute(23, "ChildContent", (RenderFragment)(text =>
                         {
 
-                            __builder5.OpenComponent<MudBlazor.MudText>(24);
-                            __builder5.AddComponentParameter(25, "Class", (object)"py-2");
-                            __builder5.AddComponentParameter(26, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Color.Primary));
-                            __builder5.AddComponentParameter(27, "Typo", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Typo.h3));
-                            __builder5.AddComponentParameter(28, "Style", (object)"mud-primary-text");
-                            __builder5.AddAttribute(29, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
+                            text.OpenComponent<MudText>(24);
+                            text.AddComponentParameter(25, "Class", "py-2");
+                            text.AddComponentParameter(26, "Color", Color.Primary);
+                            text.AddComponentParameter(27, "Typo", Typo.h3);
+                            text.AddComponentParameter(28, "Style", "mud-primary-text");
+                            text.AddAttribute(29, "ChildContent", (RenderFragment)(content =>
                             {
-                                __builder6.AddContent(30, "Insufficient Privileges!");
+                                content.AddContent(30, "Insufficient Privileges!");
                             }));
-                            __builder5.CloseComponent();
-                            __builder5.AddMarkupContent(31, "\r\n                ");
-                            __builder5.OpenComponent<MudBlazor.MudText>(32);
-                            __builder5.AddComponentParameter(33, "Class", (object)"py-2");
-                            __builder5.AddComponentParameter(34, "Typo", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Typo.body1));
-                            __builder5.AddAttribute(35, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
+                            text.CloseComponent();
+                            text.AddMarkupContent(31, "\r\n                ");
+                            text.OpenComponent<MudText>(32);
+                            text.AddComponentParameter(33, "Class", "py-2");
+                            text.AddComponentParameter(34, "Typo", Typo.body1);
+                            text.AddAttribute(35, "ChildContent", (RenderFragment)(content =>
                             {
-                                __builder6.AddContent(36, "Sorry, You don't have rights to do this operation.");
+                                content.AddContent(36, "Sorry, You don't have rights to do this operation.");
                             }));
-                            __builder5.CloseComponent();
-                            __builder5.AddMarkupContent(37, "\r\n                ");
-                            __builder5.OpenComponent<MudBlazor.MudLink>(38);
-                            __builder5.AddComponentParameter(39, "Class", (object)"py-2");
-                            __builder5.AddComponentParameter(40, "Typo", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Typo.caption));
-                            __builder5.AddComponentParameter(41, "Href", (object)"home");
-                            __builder5.AddAttribute(42, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
+                            text.CloseComponent();
+                            text.AddMarkupContent(37, "\r\n                ");
+                            text.OpenComponent<MudLink>(38);
+                            text.AddComponentParameter(39, "Class", "py-2");
+                            text.AddComponentParameter(40, "Typo", Typo.caption);
+                            text.AddComponentParameter(41, "Href", "home");
+                            text.AddAttribute(42, "ChildContent", (RenderFragment)(content =>
                             {
-                                __builder6.AddContent(43, "BACK TO HOME");
+                                content.AddContent(43, "BACK TO HOME");
                             }));
-                            __builder5.CloseComponent();
+                            text.CloseComponent();
 
                         }));
-                        __builder4.CloseComponent();
-                        __builder4.AddMarkupContent(44, "\r\n            ");
-                        __builder4.OpenComponent<MudBlazor.MudDivider>(45);
-                        __builder4.CloseComponent();
-                        __builder4.AddMarkupContent(46, "\r\n            ");
-                        __builder4.OpenComponent<MudBlazor.MudItem>(47);
-                        __builder4.AddComponentParameter(48, "xs", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(12));
-                        __builder4.AddAttribute(49, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                        items.CloseComponent();
+                        items.AddMarkupContent(44, "\r\n            ");
+                        items.OpenComponent<MudDivider>(45);
+                        items.CloseComponent();
+                        items.AddMarkupContent(46, "\r\n            ");
+                        items.OpenComponent<MudItem>(47);
+                        items.AddComponentParameter(48, "xs", 12);
+                        items.AddAttribute(49, "ChildContent", (RenderFragment)(alert =>
                         {
-                            __builder5.OpenComponent<MudBlazor.MudAlert>(50);
-                            __builder5.AddComponentParameter(51, "Severity", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Severity.Warning));
-                            __builder5.AddComponentParameter(52, "Dense", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(true));
-                            __builder5.AddComponentParameter(53, "Class", (object)"my-2");
-                            __builder5.AddAttribute(54, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
+                            alert.OpenComponent<MudAlert>(50);
+                            alert.AddComponentParameter(51, "Severity", Severity.Warning);
+                            alert.AddComponentParameter(52, "Dense", true);
+                            alert.AddComponentParameter(53, "Class", "my-2");
+                            alert.AddAttribute(54, "ChildContent", (RenderFragment)(content =>
                             {
-                                __builder6.AddMarkupContent(55, "\r\n                    If you think something is broken, report a problem. Send message to support@inventory-app.example\r\n                ");
+                                content.AddMarkupContent(55, "\r\n                    If you think something is broken, report a problem. Send message to support@inventory-app.example\r\n                ");
                             }));
-                            __builder5.CloseComponent();
+                            alert.CloseComponent();
                         }));
-                        __builder4.CloseComponent();
+                        items.CloseComponent();
                     }));
-                    __builder3.CloseComponent();
+                    grid.CloseComponent();
                 }));
-                __builder2.CloseComponent();
+                paper.CloseComponent();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
     }
 }
