@@ -19,8 +19,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            AuthenticationState authState = await AuthenticationStateTask;
-            user = authState.User;
+            user = (await AuthenticationStateTask).User;
 
             if (user.Identity.IsAuthenticated == true)
             {

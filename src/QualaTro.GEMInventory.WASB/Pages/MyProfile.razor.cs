@@ -68,9 +68,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
 
             if (user.Identity.IsAuthenticated)
             {
-                string Username = await LocalStorage.GetItemAsync<string>("username");
-
-                UserID = Username;
+                UserID = await LocalStorage.GetItemAsync<string>("username");
 
                 Me = (await UserService.GetUser(UserID));
 

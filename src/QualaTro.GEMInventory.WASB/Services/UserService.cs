@@ -27,7 +27,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/registerUser", userDetails);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 var responseData = JsonConvert.DeserializeObject<bool>(rawMessage);
                 if (responseData)
@@ -49,8 +48,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                var payload = await _httpClient.GetFromJsonAsync<UserStatus>($"user/isUserExists?email={Uri.EscapeDataString(username ?? string.Empty)}");
-                return payload;
+                return await _httpClient.GetFromJsonAsync<UserStatus>($"user/isUserExists?email={Uri.EscapeDataString(username ?? string.Empty)}");
             }
             catch (Exception)
             {
@@ -74,8 +72,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                var data = await _httpClient.GetFromJsonAsync<UserDetails>($"user/getUser?username={Uri.EscapeDataString(username ?? string.Empty)}");
-                return data;
+                return await _httpClient.GetFromJsonAsync<UserDetails>($"user/getUser?username={Uri.EscapeDataString(username ?? string.Empty)}");
             }
             catch (Exception)
             {
@@ -87,8 +84,7 @@ namespace QualaTro.GEMInventory.WASB.Services
         {
             try
             {
-                var data = await _httpClient.GetFromJsonAsync<FriendList>($"user/getFriends?username={Uri.EscapeDataString(username ?? string.Empty)}");
-                return data;
+                return await _httpClient.GetFromJsonAsync<FriendList>($"user/getFriends?username={Uri.EscapeDataString(username ?? string.Empty)}");
             }
             catch (Exception)
             {
@@ -101,7 +97,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/editUser", data);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 var responseData = JsonConvert.DeserializeObject<bool>(rawMessage);
                 if (responseData)
@@ -124,7 +119,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/changeUserPassword", data);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 var responseData = JsonConvert.DeserializeObject<bool>(rawMessage);
                 if (responseData)
@@ -147,7 +141,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/getUserPassword", request);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 var responseData = JsonConvert.DeserializeObject<ChangePasswordRespose>(rawMessage);
                 if (responseData is not null)
@@ -170,7 +163,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/searchConnections", request);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 var responseData = JsonConvert.DeserializeObject<List<SimpleUserSearchDetails>>(rawMessage);
                 if (responseData is not null)
@@ -193,7 +185,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/addConnection", request);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<bool>(rawMessage);
             }
@@ -208,7 +199,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/removeConnection", request);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<bool>(rawMessage);
             }
@@ -223,7 +213,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/acceptConnection", request);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<bool>(rawMessage);
             }
@@ -238,7 +227,6 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync("user/blockConnection", request);
-                var responseCode = response.StatusCode;
                 string rawMessage = await response.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<bool>(rawMessage);
             }

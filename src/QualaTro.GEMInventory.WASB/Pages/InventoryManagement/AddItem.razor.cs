@@ -98,8 +98,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                 HasAPartnership = false;
                 HasCertificate = false;
                 HidePriceWhenDisplay = false;
-                var logged_user = await LocalStorage.GetItemAsync<string>("username");
-                LoggedUser = logged_user;
+                LoggedUser = await LocalStorage.GetItemAsync<string>("username");
                 PartnershipPercentage = 5;
                 try
                 {

@@ -82,8 +82,7 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
             }
             else
             {
-                var loggedUser = await LocalStorage.GetItemAsync<string>("username");
-                LoggedUser = loggedUser;
+                LoggedUser = await LocalStorage.GetItemAsync<string>("username");
                 
                 if(!String.IsNullOrEmpty(ItemID) && !String.IsNullOrWhiteSpace(ItemID))
                 {
@@ -217,10 +216,6 @@ namespace QualaTro.GEMInventory.WASB.Pages.InventoryManagement
                                     result = await InventoryService.EditItem(editeditem);
                                     if (result)
                                     {
-                                        var options = new DialogOptions()
-                                        {
-                                            FullWidth = true
-                                        };
                                         IsLoading = false;
                                         await ShowMessageBox("Success", $"New Item: {ItemID} successfuly added.");
                                     }
