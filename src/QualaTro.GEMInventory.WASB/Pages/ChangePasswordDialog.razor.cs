@@ -157,9 +157,9 @@ namespace QualaTro.GEMInventory.WASB.Pages
                         if (!string.Equals(CurrentEncryptedPassword, EncryptedNewPassword))
                         {
                             string Reason = string.Empty;
-                            bool x = ValidateAgainstPolicy(NewPassword, out Reason);
+                            bool isPolicyFollowed = ValidateAgainstPolicy(NewPassword, out Reason);
 
-                            if (x)
+                            if (isPolicyFollowed)
                             {
                                 var passwordRequest = new ChangePasswordRequest()
                                 {

@@ -66,8 +66,8 @@ namespace QualaTro.GEMInventory.WASB.Pages
 
                 if (!string.IsNullOrEmpty(UserEmail) && !string.IsNullOrWhiteSpace(UserEmail))
                 {
-                    UserStatus val = await UserService.IsUserExists(UserEmail);
-                    if (val == UserStatus.Not_Found)
+                    UserStatus userStatus = await UserService.IsUserExists(UserEmail);
+                    if (userStatus == UserStatus.Not_Found)
                     {
                         if (!string.IsNullOrEmpty(Password) && !string.IsNullOrWhiteSpace(Password))
                         {
@@ -76,8 +76,8 @@ namespace QualaTro.GEMInventory.WASB.Pages
                                 if (Password == ConfirmPassword)
                                 {
                                     List<string> reason = new List<string>();
-                                    var val2 = ValidateAgainstPolicy(Password, ref reason);
-                                    if (val2)
+                                    var isPolicyFollowed = ValidateAgainstPolicy(Password, ref reason);
+                                    if (isPolicyFollowed)
                                     {
 
                                         if (PIN == ConfirmPIN)
@@ -92,12 +92,12 @@ namespace QualaTro.GEMInventory.WASB.Pages
                                                 }
                                                 else
                                                 {
-                                                    string text = this.FirstName + " " + this.LastName;
+                                                    string displayName = this.FirstName + " " + this.LastName;
                                                     UserDetails userDetails = new UserDetails
                                                     {
                                                         Address = this.BillingAddress,
                                                         AuthenticationType = AuthenticationType.Local,
-                                                        DisplayName = text,
+                                                        DisplayName = displayName,
                                                         Password = EncryptionProvider.SHA256Encrypt(this.Password, this.UserEmail),
                                                         PINBlock = EncryptionProvider.SHA256Encrypt(this.PIN, this.UserEmail),
                                                         UserEmail = this.UserEmail,
@@ -107,7 +107,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                                                     bool isRegistered = await UserService.RegisterUser(userDetails);
                                                     if (isRegistered)
                                                     {
-                                                        NavigationManager.NavigateTo("registration-success/" + Uri.EscapeDataString(text));
+                                                        NavigationManager.NavigateTo("registration-success/" + Uri.EscapeDataString(displayName));
 
                                                     }
                                                     else 
@@ -153,7 +153,7 @@ namespace QualaTro.GEMInventory.WASB.Pages
                             throw new EmptyOrNullStringFoundException();
                         }
                     }
-                    else if (val == UserStatus.Failure)
+                    else if (userStatus == UserStatus.Failure)
                     {
                         this.ShowErrorMessage = true;
                         this.ErrorMessage = "Something went wrong.";

@@ -19,8 +19,8 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 var response = await _httpClient.PostAsJsonAsync<AuthRequest>("auth/validateUser", request);
-                var signalRData = Newtonsoft.Json.JsonConvert.DeserializeObject<AuthResponce>(await response.Content.ReadAsStringAsync());
-                if (signalRData is not null) return await Task.FromResult(signalRData);
+                var responseData = Newtonsoft.Json.JsonConvert.DeserializeObject<AuthResponce>(await response.Content.ReadAsStringAsync());
+                if (responseData is not null) return await Task.FromResult(responseData);
                 else return null;
             }
             catch (Exception ex)

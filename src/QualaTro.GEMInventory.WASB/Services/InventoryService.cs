@@ -19,14 +19,14 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(request);
-                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/add");
-                client.Content = new StringContent(requestData);
-                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                var response = await _httpClient.SendAsync(client);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Post, @"items/add");
+                requestMessage.Content = new StringContent(requestData);
+                requestMessage.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(requestMessage);
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var signalRData = Newtonsoft.Json.JsonConvert.DeserializeObject<AddInventoryResponce>(await response.Content.ReadAsStringAsync());
-                    if (signalRData is not null) return await Task.FromResult(signalRData);
+                    var responseData = Newtonsoft.Json.JsonConvert.DeserializeObject<AddInventoryResponce>(await response.Content.ReadAsStringAsync());
+                    if (responseData is not null) return await Task.FromResult(responseData);
                     else return new AddInventoryResponce(response.StatusCode);
                 }
                 else return new AddInventoryResponce(response.StatusCode);
@@ -42,12 +42,12 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(item);
-                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/addItem");
-                client.Content = new StringContent(requestData);
-                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                var response = await _httpClient.SendAsync(client);
-                var signalRData = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
-                return await Task.FromResult(signalRData);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Post, @"items/addItem");
+                requestMessage.Content = new StringContent(requestData);
+                requestMessage.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(requestMessage);
+                var responseData = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
+                return await Task.FromResult(responseData);
             }
             catch (Exception ex)
             {
@@ -60,10 +60,10 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(inventoryItemImages);
-                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/addItemImages");
-                client.Content = new StringContent(requestData);
-                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                var response = await _httpClient.SendAsync(client);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Post, @"items/addItemImages");
+                requestMessage.Content = new StringContent(requestData);
+                requestMessage.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(requestMessage);
                 var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
                 return await Task.FromResult(returnResult);
             }
@@ -78,10 +78,10 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(ownership);
-                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/updateOwnership");
-                client.Content = new StringContent(requestData);
-                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                var response = await _httpClient.SendAsync(client);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Post, @"items/updateOwnership");
+                requestMessage.Content = new StringContent(requestData);
+                requestMessage.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(requestMessage);
                 var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
                 return await Task.FromResult(returnResult);
             }
@@ -109,10 +109,10 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(partnership);
-                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/addPartnership");
-                client.Content = new StringContent(requestData);
-                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                var response = await _httpClient.SendAsync(client);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Post, @"items/addPartnership");
+                requestMessage.Content = new StringContent(requestData);
+                requestMessage.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(requestMessage);
                 var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
                 return await Task.FromResult(returnResult);
             }
@@ -140,10 +140,10 @@ namespace QualaTro.GEMInventory.WASB.Services
             try
             {
                 string requestData = Newtonsoft.Json.JsonConvert.SerializeObject(item);
-                HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, @"items/editItem");
-                client.Content = new StringContent(requestData);
-                client.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                var response = await _httpClient.SendAsync(client);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Post, @"items/editItem");
+                requestMessage.Content = new StringContent(requestData);
+                requestMessage.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                var response = await _httpClient.SendAsync(requestMessage);
                 var returnResult = Newtonsoft.Json.JsonConvert.DeserializeObject<bool>(await response.Content.ReadAsStringAsync());
                 return await Task.FromResult(returnResult);
             }
